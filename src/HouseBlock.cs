@@ -2,7 +2,6 @@ using UnityEngine;
 using org.ElvoMex.Core;
 using org.ElvoMex.Core.Path;
 using TMPro;
-using UnityEngine.Rendering;
 using System;
 
 namespace SolreTec.Tower {

@@ -1,12 +1,10 @@
 using SolreTec.Common.Device;
 using SolreTec.UI;
 using org.ElvoMex.Core;
-using org.ElvoMex.Core.DOF;
 using org.ElvoMex.Core.Path;
 using org.ElvoMex.Core.Translation;
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace SolreTec {
 	/// <summary>

@@ -6,7 +6,6 @@ using SolreTec.MiniAppsCommon.Client;
 using UniRx;
 using static SolreTec.Common.Device.ECustomInputCode;
 using static SolreTec.Common.Device.EButtonMode;
-using SolreTec.Utils;
 using System;
 
 namespace SolreTec.Tower.States {

@@ -50,6 +50,7 @@ namespace SolreTec.Tower.States {
                 // earlier.
                 if (tower.State.State == PTowerStateStatus.InPlay) {
                     Model.Set("CurrentFloor", (int)(tower.State.StepCount));
+                    Settings.Model.Set($"P{PlayerIndex}State", tower.State);
                     if (tower.State.Bet != null) {
                         Model.Set("BetValue", tower.State.Bet.Bet);
                     } else {
