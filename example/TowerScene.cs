@@ -177,6 +177,11 @@ public static class TowerScene {
 		} else if (top && top.Anima.GetBool("ShowFlag")) {
 			line += $", top flag {top.ValueText.text}";
 		}
+		HouseBlock falling = logic.HousePartsParent.Cast<Transform>().Select(t => t.GetComponent<HouseBlock>())
+			.FirstOrDefault(b => b && b.ImageTr.localRotation.eulerAngles.z is > 1f and < 359f);
+		if (falling) {
+			line += $" | a floor falls off the {(falling.ImageTr.localRotation.eulerAngles.z > 180f ? "right" : "left")}";
+		}
 		GameObject tooltip = ui.InputTooltips.FirstOrDefault(t => t.activeSelf);
 		if (tooltip) {
 			line += $" | tooltip {tooltip.name}";

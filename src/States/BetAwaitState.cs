@@ -6,6 +6,7 @@ using SolreTec.MiniAppsCommon.Client;
 using UniRx;
 using static SolreTec.Common.Device.ECustomInputCode;
 using static SolreTec.Common.Device.EButtonMode;
+using com.ixdator.towermania_game_v0;
 using System;
 
 namespace SolreTec.Tower.States {
@@ -69,6 +70,7 @@ namespace SolreTec.Tower.States {
                 .Subscribe(response => {
                     PTowerGameResponse tower = response.Tower;
                     Model.Set("TGameStatus", tower.State.State);
+                    Settings.Model.Set($"P{PlayerIndex}State", tower.State);
                     if (tower.State.State == PTowerStateStatus.Lose || tower.State.State == PTowerStateStatus.Win) {
                         // On Lose or Win the floor count goes up by one locally instead of being
                         // read from StepCount.
@@ -98,6 +100,7 @@ namespace SolreTec.Tower.States {
             } else if (input == SecondButton && mode == Up) {
                 if (Model.GetInt("CurrentFloor", 0) == -1) {
                     Model.Inc("BetArrayIndex", 1);
+                    ServerToClient.CheckAndSetValidBet(PlayerIndex);
                 } else if (!reqSent) {
                     // Cashing out is possible only during a round and when no drop request is
                     // waiting.
@@ -106,6 +109,7 @@ namespace SolreTec.Tower.States {
             }
             if (Model.GetInt("CurrentFloor", 0) == -1 && input == ScrollMoveUp) {
                 Model.Set("BetArrayIndex", Model.Get("MaxBetIndex"));
+                ServerToClient.CheckAndSetValidBet(PlayerIndex);
             }
         }
 

@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine {
 	public class Object {
-		public string name;
+		public virtual string name { get; set; }
 		internal bool destroyed;
 
 		public static implicit operator bool(Object o) => o != null && !o.destroyed;
@@ -141,6 +141,7 @@ namespace UnityEngine {
 
 	public class Component : Object {
 		public GameObject gameObject { get; internal set; }
+		public override string name { get => gameObject.name; set => gameObject.name = value; }
 		public Transform transform => gameObject.transform;
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
 		public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
