@@ -70,9 +70,9 @@ namespace SolreTec.Tower {
 					TotalHeight = block.TopPoint.position.y;
 				}
 
-				// KfValues needs an entry at index CurrentFloor. Only the top block gets flag
-				// text.
-				block.SetFlagText(Model.Get<ulong[]>("KfValues")[Model.GetInt("CurrentFloor", 0)]);
+				// KfValues needs an entry at index CurrentFloor. Only the top block gets its flag
+				// shown.
+				block.SetFlagText(Model.Get<ulong[]>("KfValues")[Model.GetInt("CurrentFloor", 0)], true);
 			}
 
 			// With no floors this is the base, so later lookups of LastPlacedBlock always find a

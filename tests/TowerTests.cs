@@ -248,6 +248,7 @@ public class TowerTests {
 		Assert.Equal(1, Model.GetInt("CurrentFloor", -1));
 		Assert.Equal(3, Blocks.Length);
 		Assert.Equal("1.50", Model.Get<HouseBlock>("LastPlacedBlock").ValueText.text);
+		Assert.True(Model.Get<HouseBlock>("LastPlacedBlock").Anima.GetBool("ShowFlag"));
 		Assert.Equal(100ul, Model.Get<ulong>("BetValue"));
 		Press(SecondButton, 0.5f);
 		Assert.Equal("Take", scope.Fsm.Current);
