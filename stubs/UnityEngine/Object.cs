@@ -17,7 +17,7 @@ namespace UnityEngine {
 
 		public static T Instantiate<T>(T original, Transform parent) where T : Object {
 			var map = new Dictionary<Object, Object>();
-			GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
+			GameObject source = GameObjectOf(original);
 			GameObject copy = CopyTree(source, map);
 			// Public fields are what the scene keeps of a component, so only they are copied; a
 			// reference into the copied tree points at the copy.
@@ -41,9 +41,11 @@ namespace UnityEngine {
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object {
 			T copy = Instantiate(original, parent);
-			(copy as GameObject ?? ((Component)(Object)copy).gameObject).transform.SetPositionAndRotation(position, rotation);
+			GameObjectOf(copy).transform.SetPositionAndRotation(position, rotation);
 			return copy;
 		}
+
+		static GameObject GameObjectOf(Object o) => o as GameObject ?? ((Component)o).gameObject;
 
 		static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map) {
 			// Inactive until its fields are copied, so that nothing wakes early.
