@@ -46,7 +46,7 @@ public static class TowerScene {
 		objects.ObjectYDistanceRandom = 0.5f;
 		objects.Rand = new BGObjectsLayerT.RandomData {
 			RotationSpeedMin = -30f, RotationSpeedMax = 30f, SelfSpeedMin = new Vector2(0.2f, -0.2f),
-			SelfSpeedMax = new Vector2(0.5f, 0.2f), DistanceMin = 0.5f, DistanceMax = 1f,
+			SelfSpeedMax = new Vector2(0.5f, 0.2f), DistanceMin = 0.5f, DistanceMax = 1f, ModifyScale = true,
 		};
 
 		RectTransform tower = Node("TowerLayer", canvas);

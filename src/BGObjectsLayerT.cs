@@ -159,7 +159,7 @@ namespace SolreTec.Tower {
 
 			if (Rand.ModifyScale) {
 
-				float scale = Mathf.Lerp(0.5f, 1.0f, Rand.DistanceMin / Rand.DistanceMax);
+				float scale = Mathf.Lerp(0.5f, 1.0f, distanceMultiplier / Rand.DistanceMax);
 				item.SetScale(scale);
 			}
 		}

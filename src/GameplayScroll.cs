@@ -42,10 +42,9 @@ namespace SolreTec.Tower {
 			if (OnlyY) {
 				Path = CPath.Create()
 					.EasingCircEaseOut(ScrollTime, 0f, 1f, t => {
-						// BGHeight is written only on the OnlyY path, and before the position is
-						// set, so it trails the movement by one step.
-						Model.Set("BGHeight", -rectTransform.anchoredPosition.y);
+						// BGHeight is written only on the OnlyY path, after the position is set.
 						rectTransform.position = new Vector3(initPos.x, Mathf.Lerp(startPos.y, endPos.y, t), initPos.z);
+						Model.Set("BGHeight", -rectTransform.anchoredPosition.y);
 					});
 			} else {
 				Path = CPath.Create()

@@ -115,8 +115,8 @@ namespace SolreTec.Tower {
 			var posStart = Vector3.zero;
 			var posEnd = Vector3.zero;
 			EasingPath.EasingLinear(EasingPath.EasingLinear(Path.Action(() => {
-				// Reads LastPlacedBlock when the step runs, so it needs a block placed before; on
-				// the first floor it is unset.
+				// Reads LastPlacedBlock when the step runs; on the first floor it is the base, which
+				// GameLogic stores on RestartGame.
 				var lastPoint = Model.Get<HouseBlock>("LastPlacedBlock").TopPoint;
 				var rect = new Vector3[4];
 				lastPoint.GetWorldCorners(rect);

@@ -74,6 +74,9 @@ public class TowerTests {
 		}
 		Assert.True(Model.GetFloat("BGHeight", 0f) > 1.5f);
 		Assert.Contains(Find<BGScrollObjectPoolT>().Parent.Cast<Transform>(), t => t.gameObject.activeSelf);
+		// Farther objects (a smaller distance multiplier) are drawn smaller.
+		var spawned = Find<BGScrollObjectPoolT>().Parent.Cast<Transform>().Select(t => t.GetComponent<BGScrollObjectT>()).OrderBy(o => o.DistanceMultiplier).ToArray();
+		Assert.True(spawned[0].GetComponent<RectTransform>().sizeDelta.x < spawned[^1].GetComponent<RectTransform>().sizeDelta.x);
 	}
 
 	[Fact]
