@@ -41,7 +41,7 @@ namespace SolreTec.Tower {
 			// KfValues is indexed by CurrentFloor, so the bet response must have updated
 			// CurrentFloor before this runs, and a floor of -1 would index out of range.
 			SetFlagText(Model.Get<ulong[]>("KfValues")[Model.GetInt("CurrentFloor", 0)]);
-            var anchor = Model.Get<RectTransform>("TowerAnchor");
+			var anchor = Model.Get<RectTransform>("TowerAnchor");
 			// The shared anchor is moved to the target so the lerp below reads its live position
 			// each frame.
 			anchor.position = endPos;
@@ -51,18 +51,18 @@ namespace SolreTec.Tower {
 			transform.GetPositionAndRotation(out var startPos, out var startRot);
 			xEasing = x;
 			yEasing = y;
-			this.Path = EasingPath.EasingLinear(CPath.Create(), 0.24f, 0, 1, t => {
+			Path = CPath.Create().EasingLinear(0.24f, 0, 1, t => {
 				var pos = new Vector3(Mathf.LerpUnclamped(startPos.x, anchor.position.x, xEasing.Evaluate(t)), Mathf.LerpUnclamped(startPos.y, anchor.position.y, yEasing.Evaluate(t)), anchor.position.z);
-				this.transform.SetPositionAndRotation(pos, Quaternion.Lerp(startRot, Quaternion.identity, t));
-			}).Action(() => { 
+				transform.SetPositionAndRotation(pos, Quaternion.Lerp(startRot, Quaternion.identity, t));
+			}).Action(() => {
 				if (!fall) {
 					// Only a landed block becomes LastPlacedBlock, which is the block a later
 					// falling one tips over.
-					this.Model.Set("LastPlacedBlock", this);
+					Model.Set("LastPlacedBlock", this);
 					if (Anima) {
 						Anima.SetBool("ShowFlag", true);
 					}
-				} 
+				}
 			});
 			if (fall) {
 				AddFallToPath(rightSide);
@@ -74,33 +74,33 @@ namespace SolreTec.Tower {
 		/// </summary>
 		public void DropAnimationSlip(Vector3 endPos, AnimationCurve x, AnimationCurve y, bool rightSide, bool fall) {
 			SetFlagText(Model.Get<ulong[]>("KfValues")[Model.GetInt("CurrentFloor", 0)]);
-            var anchor = Model.Get<RectTransform>("TowerAnchor");
+			var anchor = Model.Get<RectTransform>("TowerAnchor");
 			anchor.position = endPos;
 			transform.SetParent(Model.Get<GameLogic>("GameLogicInstance").HousePartsParent, true);
 			transform.GetPositionAndRotation(out var startPos, out var startRot);
 			xEasing = x;
 			yEasing = y;
 			var slipX = Mathf.Lerp(startPos.x, endPos.x, 0.7f);
-			var second = 0.5f;
+			var slideTime = 0.5f;
 			if (fall) {
 				// A falling block slides only 0.1 to 0.2 seconds before tipping, against 0.5 for
 				// one that lands.
-				second = UnityEngine.Random.Range(0.1f, 0.2f);
+				slideTime = UnityEngine.Random.Range(0.1f, 0.2f);
 			}
-			this.Path = EasingPath.EasingCircEaseOut(EasingPath.EasingLinear(CPath.Create(), 0.24f, 0, 1, t => {
+			Path = CPath.Create().EasingLinear(0.24f, 0, 1, t => {
 				var pos = new Vector3(Mathf.LerpUnclamped(startPos.x, slipX, xEasing.Evaluate(t)), Mathf.LerpUnclamped(startPos.y, anchor.position.y, yEasing.Evaluate(t)), anchor.position.z);
-				this.transform.SetPositionAndRotation(pos, Quaternion.Lerp(startRot, Quaternion.identity, t));
-			}).Action(() => { startPos = transform.position; }),
-			second, 0, 1, t => {
+				transform.SetPositionAndRotation(pos, Quaternion.Lerp(startRot, Quaternion.identity, t));
+			}).Action(() => { startPos = transform.position; })
+			.EasingCircEaseOut(slideTime, 0, 1, t => {
 				var pos = new Vector3(Mathf.LerpUnclamped(startPos.x, anchor.position.x, t), anchor.position.y, anchor.position.z);
 				transform.position = pos;
-			}).Action(() => { 
+			}).Action(() => {
 				if (!fall) {
-					this.Model.Set("LastPlacedBlock", this);
+					Model.Set("LastPlacedBlock", this);
 					if (Anima) {
 						Anima.SetBool("ShowFlag", true);
 					}
-				} 
+				}
 			});
 			if (fall) {
 				AddFallToPath(rightSide);
@@ -114,42 +114,40 @@ namespace SolreTec.Tower {
 		private void AddFallToPath(bool rightSide) {
 			var posStart = Vector3.zero;
 			var posEnd = Vector3.zero;
-			EasingPath.EasingLinear(EasingPath.EasingLinear(Path.Action(() => {
+			Path.Action(() => {
 				// Reads LastPlacedBlock when the step runs; on the first floor it is the base, which
 				// GameLogic stores on RestartGame.
 				var lastPoint = Model.Get<HouseBlock>("LastPlacedBlock").TopPoint;
-				var rect = new Vector3[4];
-				lastPoint.GetWorldCorners(rect);
+				var corners = new Vector3[4];
+				lastPoint.GetWorldCorners(corners);
 				if (rightSide) {
-				// Corner 2 is top-right and corner 1 top-left, so the block pivots over the side
-				// it falls from.
-				ImageTr.SetPivotInWorldSpace(rect[2]);
+					// Corner 2 is top-right and corner 1 top-left, so the block pivots over the side
+					// it falls from.
+					ImageTr.SetPivotInWorldSpace(corners[2]);
 				} else {
-				ImageTr.SetPivotInWorldSpace(rect[1]);
+					ImageTr.SetPivotInWorldSpace(corners[1]);
 				}
-				
-			}), 0.3f, 0, 1, t => {
+			}).EasingLinear(0.3f, 0, 1, t => {
 				if (rightSide) {
-				ImageTr.rotation = Quaternion.Lerp(Quaternion.identity, Quaternion.Euler(0, 0, -80), t);
+					ImageTr.rotation = Quaternion.Lerp(Quaternion.identity, Quaternion.Euler(0, 0, -80), t);
 				} else {
-				ImageTr.rotation = Quaternion.Lerp(Quaternion.identity, Quaternion.Euler(0, 0, 80), t);
+					ImageTr.rotation = Quaternion.Lerp(Quaternion.identity, Quaternion.Euler(0, 0, 80), t);
 				}
 			}).Action(() => {
 				posStart = transform.position;
 				if (rightSide) {
-				posEnd = posStart + new Vector3(0.5f, -5f, 0);
-				// Shows the miss effect on the side the block leaves from.
-				Model.EventManager.Invoke("OutR_UI");
+					posEnd = posStart + new Vector3(0.5f, -5f, 0);
+					// Shows the miss effect on the side the block leaves from.
+					Model.EventManager.Invoke("OutR_UI");
 				} else {
-				posEnd = posStart + new Vector3(-0.5f, -5f, 0);
-				Model.EventManager.Invoke("OutL_UI");
+					posEnd = posStart + new Vector3(-0.5f, -5f, 0);
+					Model.EventManager.Invoke("OutL_UI");
 				}
-				
-			}), 1f, 0, 1, t => {
+			}).EasingLinear(1f, 0, 1, t => {
 				if (rightSide) {
-				ImageTr.rotation = Quaternion.Lerp(Quaternion.Euler(0, 0, -80), Quaternion.Euler(0, 0, -125), t);
+					ImageTr.rotation = Quaternion.Lerp(Quaternion.Euler(0, 0, -80), Quaternion.Euler(0, 0, -125), t);
 				} else {
-				ImageTr.rotation = Quaternion.Lerp(Quaternion.Euler(0, 0, 80), Quaternion.Euler(0, 0, 125), t);
+					ImageTr.rotation = Quaternion.Lerp(Quaternion.Euler(0, 0, 80), Quaternion.Euler(0, 0, 125), t);
 				}
 				transform.position = Vector3.Lerp(posStart, posEnd, t);
 			});
