@@ -40,7 +40,6 @@ namespace SolreTec {
 			AutoBind("StopHoldExit", HideExitingTooltip);
 			AutoBind("UI_CantLeaveToLobby", ShowCantLeaveToLobbyTooltip);
 			AutoBind("UI_InsufficientBalance", ShowInsufficientBalanceTooltip);
-			AutoBind("UI_InsufficientBalance", ShowInsufficientBalanceTooltip);
 			AutoBind("UI_LastRequestError", ShowLastRequestError);
 		}
 
