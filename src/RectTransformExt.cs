@@ -15,15 +15,15 @@ public static class RectTransformExt {
     public static void SetPivotInWorldSpace(this RectTransform source, Vector3 pivot) {
         pivot = source.InverseTransformPoint(pivot);
         // Gives the pivot as a 0..1 fraction of the rect; a zero-sized rect divides by zero.
-        var pivotPixelOffset = new Vector2((pivot.x - source.rect.xMin) / source.rect.width,
+        var normalizedPivot = new Vector2((pivot.x - source.rect.xMin) / source.rect.width,
                                           (pivot.y - source.rect.yMin) / source.rect.height);
-        var adjustments = pivotPixelOffset - source.pivot;
+        var adjustments = normalizedPivot - source.pivot;
         adjustments.Scale(source.rect.size);
  
         // Moves the transform by the pivot shift so the content stays in place on screen.
         var pos = source.position + source.TransformVector(adjustments);
  
-        source.pivot = pivotPixelOffset;
+        source.pivot = normalizedPivot;
         source.position = pos;
     }
 }

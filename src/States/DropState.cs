@@ -47,7 +47,7 @@ namespace SolreTec.Tower.States {
                     break;
                 default:
                     // Any other status leaves the machine in this state.
-                    Log.Error($"GD_Values.GameStatus is not set into IN_PLAY or LOSE.\nState is: {st}");
+                    Log.Error($"TGameStatus is not set to InPlay, Lose or Win.\nState is: {st}");
                     break;
             }
         }
