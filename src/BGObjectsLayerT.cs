@@ -203,8 +203,7 @@ namespace SolreTec.Tower {
 			Vector3[] corners = new Vector3[4];
 			rt.GetWorldCorners(corners);
 
-			float res = Vector3.Distance(TargetParent.position, corners[0]);
-			return res;
+			return Vector3.Distance(TargetParent.position, corners[0]);
 		}
 	}
 }

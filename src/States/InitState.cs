@@ -49,7 +49,7 @@ namespace SolreTec.Tower.States {
                 // Only a running round is resumed; other states leave CurrentFloor at -1, set
                 // earlier.
                 if (tower.State.State == PTowerStateStatus.InPlay) {
-                    Model.Set("CurrentFloor", (int)(tower.State.StepCount));
+                    Model.Set("CurrentFloor", (int)tower.State.StepCount);
                     Settings.Model.Set($"P{PlayerIndex}State", tower.State);
                     if (tower.State.Bet != null) {
                         Model.Set("BetValue", tower.State.Bet.Bet);
