@@ -92,8 +92,7 @@ namespace SolreTec.Tower {
 				transform.SetPositionAndRotation(pos, Quaternion.Lerp(startRot, Quaternion.identity, t));
 			}).Action(() => { startPos = transform.position; })
 			.EasingCircEaseOut(slideTime, 0, 1, t => {
-				var pos = new Vector3(Mathf.LerpUnclamped(startPos.x, anchor.position.x, t), anchor.position.y, anchor.position.z);
-				transform.position = pos;
+				transform.position = new Vector3(Mathf.LerpUnclamped(startPos.x, anchor.position.x, t), anchor.position.y, anchor.position.z);
 			}).Action(() => {
 				if (!fall) {
 					Model.Set("LastPlacedBlock", this);
